@@ -187,6 +187,9 @@ namespace PuzzleDeFusionXbox360
             graphics = new GraphicsDeviceManager(this);
             Content.RootDirectory = "Content";
             
+			// XNA's default back buffer was 800x600, which every coordinate here assumes.
+			graphics.PreferredBackBufferWidth = 800;
+			graphics.PreferredBackBufferHeight = 600;
 			
 			
         }
@@ -1880,11 +1883,13 @@ namespace PuzzleDeFusionXbox360
 			}
 			
             // Busy-waits until Start is released so the same press does not toggle pause again.
-            // The game loop is frozen while the button is held.
+            // The game loop is frozen while the button is held; SDL's events are pumped so that
+            // the pad's state is read anew.
             if (GamePad.GetState(selected_controller).Buttons.Start == ButtonState.Pressed) 
             {
 					while(GamePad.GetState(selected_controller).Buttons.Start != ButtonState.Released)
 					{	
+						VirtualPad.SDL_PumpEvents();
 					};
 						
 					soundeffect = soundBank.GetCue("_beep-02");
