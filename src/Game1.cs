@@ -3117,6 +3117,9 @@ namespace PuzzleDeFusionXbox360
 			Random randomNumGen = new Random();
 			Random randomNumGen1;
 			Random randomNumGen2;
+			// XNA's Random() took its seed from the clock, so the bomb generators built on every pass
+			// below all repeated one sequence; one clock reading keeps that on .NET.
+			int bombSeed = Environment.TickCount;
 			
 			linesTillBombCounter++;
 			
@@ -3173,11 +3176,11 @@ namespace PuzzleDeFusionXbox360
 				// this fires at most once per sublevel.
 				if(linesTillBombCounter == linesTillBomb)
 				{
-					randomNumGen1 = new Random();
+					randomNumGen1 = new Random(bombSeed);
 					temp = randomNumGen1.Next(1, 5);
 					puzzlepieces[temp].piece = 5;
 					
-					randomNumGen2 = new Random();
+					randomNumGen2 = new Random(bombSeed);
 					temp = randomNumGen2.Next(5, 10);
 					puzzlepieces[temp].piece = 5;
 				}
