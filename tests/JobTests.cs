@@ -118,12 +118,10 @@ namespace GameTests
 		[Fact]
 		public void Play_CannonMovesAndFires_LinesJoin_AndARouteDetonatesTheMatchedColour()
 		{
-			Play.Run(Steps);
+			Play.Run(Steps, inPlay: true);
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p["addNewLineTimer"] = 1000;
 				p.Clear();
 				p.Put(1, 1, 3, 4);
@@ -166,12 +164,10 @@ namespace GameTests
 		[Fact]
 		public void X_ErasesAllLinesAndShots()
 		{
-			Play.Run(Steps);
+			Play.Run(Steps, inPlay: true);
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p.Put(21, 51);
 				p.Put(24, 62);
 				p.Put(20, 133);
@@ -187,12 +183,10 @@ namespace GameTests
 		[Fact]
 		public void Rows_ArriveOnTime_TheBombRowAfterLinesTillBomb_AndABottomBlockEndsTheGame()
 		{
-			Play.Run(Steps);
+			Play.Run(Steps, inPlay: true);
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p.Clear();
 				p.Put(3, 5);
 				p["linesTillBombCounter"] = p["linesTillBomb"] - 2;
@@ -220,12 +214,10 @@ namespace GameTests
 		[Fact]
 		public void GameOver_EmptiesTheBoard_ThenContinueRestartsTheSublevel_OrReturnsToTheTitle()
 		{
-			Play.Run(Steps);
+			Play.Run(Steps, inPlay: true);
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p["sublevel"] = 3;
 				p["score"] = 500;
 				p.Put(1, 145);
@@ -259,12 +251,10 @@ namespace GameTests
 		[Fact]
 		public void Bomb_ClearsTheBoard_ThenStats_ThenTheNextSublevelLevelAndFinallyTheCredits()
 		{
-			Play.Run(Steps);
+			Play.Run(Steps, inPlay: true);
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p["addNewLineTimer"] = 1000;
 				p.Clear();
 				p.Put(5, 1, 3);
@@ -305,12 +295,10 @@ namespace GameTests
 		[Fact]
 		public void Pause_StartPausesTheSong_AndResumePlayingReturnsToPlay()
 		{
-			Play.Run(Steps);
+			Play.Run(Steps, inPlay: true);
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				VirtualPad.Hold(Buttons.Start, true);
 				Task.Delay(300).ContinueWith(task => VirtualPad.Hold(Buttons.Start, false));
 				yield return p.Until(() => p["GameMode"] == 5);
@@ -422,8 +410,8 @@ namespace GameTests
 		public void Exit_FromTheTitlePauseAndGameOverMenus_ClosesTheGame()
 		{
 			Assert.True(Play.Run(Title));
-			Assert.True(Play.Run(Pause));
-			Assert.True(Play.Run(GameOver));
+			Assert.True(Play.Run(Pause, inPlay: true));
+			Assert.True(Play.Run(GameOver, inPlay: true));
 
 			static IEnumerable<int> Title(Play p)
 			{
@@ -436,8 +424,6 @@ namespace GameTests
 
 			static IEnumerable<int> Pause(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p["GameMode"] = 5;
 				p["options_index"] = 2;
 				p.Tap(Buttons.A);
@@ -446,8 +432,6 @@ namespace GameTests
 
 			static IEnumerable<int> GameOver(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p["GameMode"] = 6;
 				p["gameover_timer"] = 226;
 				p["options_index"] = 2;
@@ -459,12 +443,10 @@ namespace GameTests
 		[Fact]
 		public void MusicTimeline_SwitchesPulsesAndFlashesAtTheSongsSeconds_AndTheEffectSetFollowsTheLevel()
 		{
-			Play.Run(Steps);
+			Play.Run(Steps, inPlay: true);
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p["addNewLineTimer"] = 1000;
 				p["sublevel"] = 2;
 				p.Game1.set_song();

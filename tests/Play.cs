@@ -50,8 +50,11 @@ namespace GameTests
 			thread.Start();
 		}
 
-		/// <summary>Runs one game; true when the game itself exited before the script ended.</summary>
-		public static bool Run(Func<Play, IEnumerable<int>> steps)
+		/// <summary>
+		/// Runs one game, its script starting at the first frame or, in play, in sublevel 1-1; true
+		/// when the game itself exited before the script ended.
+		/// </summary>
+		public static bool Run(Func<Play, IEnumerable<int>> steps, bool inPlay = false)
 		{
 			Exception failure = null;
 			bool gameExited = false;
@@ -65,7 +68,7 @@ namespace GameTests
 					// kept, only its stand-in pad is unplugged.
 					keptGames.Add(game);
 					Play play = new Play(game);
-					play.script = steps(play).GetEnumerator();
+					play.script = (inPlay ? play.ToPlay().Concat(steps(play)) : steps(play)).GetEnumerator();
 					game.Components.Add(play);
 					try
 					{
@@ -188,7 +191,7 @@ namespace GameTests
 		public string Song => Get<Cue>("engineSound").Name;
 
 		/// <summary>From the first frame, through the title's Start Game into sublevel 1-1.</summary>
-		public IEnumerable<int> ToPlay()
+		IEnumerable<int> ToPlay()
 		{
 			yield return 1;
 			this["time_counter"] = 61;

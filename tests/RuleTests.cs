@@ -176,12 +176,10 @@ namespace GameTests
 		[Fact]
 		public void PauseAndGameOverMenus_StayWithinTheirThreeEntries()
 		{
-			Play.Run(Steps);
+			Play.Run(Steps, inPlay: true);
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p["GameMode"] = 5;
 				for (int i = 0; i < 4; i++)
 				{
@@ -209,12 +207,10 @@ namespace GameTests
 		[Fact]
 		public void Fire_MakesNoFourthShot_AndNeverOverwritesTheCellUnderTheCannon()
 		{
-			Play.Run(Steps);
+			Play.Run(Steps, inPlay: true);
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				foreach (int frames in p.ToPlay())
-					yield return frames;
 				p.Clear();
 				p.Put(20, 50, 60, 70);
 				p.Game1.fire();
@@ -225,6 +221,7 @@ namespace GameTests
 				p.Set("player_fire_ok", true);
 				p.Game1.fire();
 				Assert.Equal(1, p.Board[145].piece);
+				yield break;
 			}
 		}
 	}
