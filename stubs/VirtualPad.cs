@@ -25,7 +25,7 @@ namespace PuzzleDeFusionXbox360
 		// SDL scancodes of the keys in the same order; 0 (unknown) is never pressed.
 		static readonly int[] buttonKeys = new int[] { 29, 27, 6, 0, 42, 0, 40, 0, 0, 20, 8, 82, 81, 80, 79 };
 
-		static readonly bool[] heldButtons = new bool[15];
+		static readonly bool[] heldButtons = new bool[buttonOrder.Length];
 
 		[StructLayout(LayoutKind.Sequential)]
 		struct SDL_VirtualJoystickDesc
