@@ -1208,11 +1208,10 @@ namespace PuzzleDeFusionXbox360
 				soundeffect = soundBank.GetCue("_beep-02");
             	soundeffect.Play();
 				
-				// Stalls this frame after the confirm beep before restarting.
-				temp = 0;
-				while(temp <= 9999999)
+				// Waits after the confirm beep until A is let go, so the press does not fire a shot.
+				while(GamePad.GetState(selected_controller).Buttons.A != ButtonState.Released)
 				{
-					temp++;
+					VirtualPad.SDL_PumpEvents();
 				}
 				
 				continue_game_cleanup();
@@ -1299,10 +1298,9 @@ namespace PuzzleDeFusionXbox360
 				soundeffect = soundBank.GetCue("_beep-02");
             	soundeffect.Play();
 				
-				temp = 0;
-				while(temp <= 9999999)
+				while(GamePad.GetState(selected_controller).Buttons.A != ButtonState.Released)
 				{
-					temp++;
+					VirtualPad.SDL_PumpEvents();
 				}
 				
 				level = 1;
@@ -1433,10 +1431,9 @@ namespace PuzzleDeFusionXbox360
 				soundeffect = soundBank.GetCue("_beep-02");
             	soundeffect.Play();
 				
-				temp = 0;
-				while(temp <= 6999999)
+				while(GamePad.GetState(selected_controller).Buttons.A != ButtonState.Released)
 				{
-					temp++;
+					VirtualPad.SDL_PumpEvents();
 				}
 			
 				// The song was paused, not stopped, on entering pause, so it resumes where it left

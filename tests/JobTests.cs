@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
@@ -92,7 +91,7 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void StartGame_GoesThroughTheTutorialToSublevelOneWithFiveRowsAndItsSong()
+		public void StartGame_ShowsTheTutorialUntilA_ThenSublevelOneWithFiveRowsAndItsSong()
 		{
 			Play.Run(Steps);
 
@@ -100,6 +99,10 @@ namespace GameTests
 			{
 				yield return 1;
 				p["time_counter"] = 61;
+				Play.Press(Buttons.A);
+				yield return p.Until(() => p["GameMode"] == 8);
+				yield return 10;
+				Assert.Equal(8, p["GameMode"]);
 				p.Tap(Buttons.A);
 				yield return 2;
 				Assert.Equal(3, p["GameMode"]);
@@ -229,9 +232,10 @@ namespace GameTests
 				Assert.All(p.Pieces(0, 149), code => Assert.Equal(0, code));
 				yield return p.Until(() => p["gameover_timer"] == 226);
 				Assert.Equal(0, p["options_index"]);
-				p.Tap(Buttons.A);
+				Play.Press(Buttons.A);
 				yield return 2;
 				Assert.Equal((3, 0, 3), (p["GameMode"], p["score"], p["sublevel"]));
+				Assert.Equal(0, p.Board.Count(cell => cell.piece == 20));
 				Assert.Equal("ingame_failure-is-not-an-option-full_16", p.Song);
 				Assert.True(p.Get<Cue>("engineSound").IsPlaying);
 				Assert.All(p.Pieces(41, 49), code => Assert.NotEqual(0, code));
@@ -299,15 +303,15 @@ namespace GameTests
 
 			static IEnumerable<int> Steps(Play p)
 			{
-				VirtualPad.Hold(Buttons.Start, true);
-				Task.Delay(300).ContinueWith(task => VirtualPad.Hold(Buttons.Start, false));
+				Play.Press(Buttons.Start, 300);
 				yield return p.Until(() => p["GameMode"] == 5);
 				Assert.True(p.Get<Cue>("engineSound").IsPaused);
 				yield return 5;
 				Assert.Equal(5, p["GameMode"]);
-				p.Tap(Buttons.A);
+				Play.Press(Buttons.A);
 				yield return 2;
 				Assert.Equal(3, p["GameMode"]);
+				Assert.Equal(0, p.Board.Count(cell => cell.piece == 20));
 				Assert.False(p.Get<Cue>("engineSound").IsPaused);
 				Assert.True(p.Get<Cue>("engineSound").IsPlaying);
 			}

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
@@ -143,6 +144,16 @@ namespace GameTests
 			taps[button] = frames;
 		}
 
+		/// <summary>
+		/// Holds a button and lets it go from a timer, for a press that Game1 waits out inside one
+		/// update.
+		/// </summary>
+		public static void Press(Buttons button, int milliseconds = 150)
+		{
+			VirtualPad.Hold(button, true);
+			Task.Delay(milliseconds).ContinueWith(task => VirtualPad.Hold(button, false));
+		}
+
 		static FieldInfo Field(string name)
 		{
 			return typeof(Game1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)
@@ -190,11 +201,13 @@ namespace GameTests
 
 		public string Song => Get<Cue>("engineSound").Name;
 
-		/// <summary>From the first frame, through the title's Start Game into sublevel 1-1.</summary>
+		/// <summary>From the first frame, through the title's Start Game and the tutorial into sublevel 1-1.</summary>
 		IEnumerable<int> ToPlay()
 		{
 			yield return 1;
 			this["time_counter"] = 61;
+			Press(Buttons.A);
+			yield return Until(() => this["GameMode"] == 8);
 			Tap(Buttons.A);
 			yield return Until(() => this["GameMode"] == 3);
 		}
