@@ -2367,7 +2367,7 @@ namespace PuzzleDeFusionXbox360
 				while (flag == 0)
 				{ 
 					counter = 11;
-					while(counter <= 151)
+					while(counter <= 151 && flag != 1)
 					{
 						
 						if(traceArray[counter] == 1 || traceArray[counter] == 2)
@@ -2484,7 +2484,7 @@ namespace PuzzleDeFusionXbox360
 				while (flag == 0)
 				{  
 					counter = 11;
-					while(counter <= 151)
+					while(counter <= 151 && flag != 1)
 					{
 						if(traceArray[counter] == 1 || traceArray[counter] == 2)
 						{
