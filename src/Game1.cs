@@ -2329,9 +2329,9 @@ namespace PuzzleDeFusionXbox360
 		
 		/// <summary>
 		/// Flood walk over line pieces, starting at the master cell. traceArray holds 0 for a
-		/// block, 1 for an unvisited line and 2 for a visited line. It stops when a cell of
-		/// colorToMatch is next to the walk, other than the block directly above the master that
-		/// started the match.
+		/// block or an empty cell, 1 for an unvisited line and 2 for a visited line. It stops
+		/// when a cell of colorToMatch is next to the walk, other than the block directly above
+		/// the master that started the match.
 		/// </summary>
 		public void trace_routes()
 		{
@@ -2347,7 +2347,7 @@ namespace PuzzleDeFusionXbox360
 				counter = 0;
 				while(counter <= 150)
 				{
-					if(puzzlepieces[counter].piece >=1 && puzzlepieces[counter].piece <= 5)
+					if(puzzlepieces[counter].piece >=0 && puzzlepieces[counter].piece <= 5)
 					{
 						traceArray[counter] = 0;
 					}
@@ -2464,7 +2464,7 @@ namespace PuzzleDeFusionXbox360
 				counter = 0;
 				while(counter <= 150)
 				{
-					if(puzzlepieces[counter].piece >=1 && puzzlepieces[counter].piece <= 5)
+					if(puzzlepieces[counter].piece >=0 && puzzlepieces[counter].piece <= 5)
 					{
 						traceArray[counter] = 0;
 					}
